@@ -24,7 +24,6 @@ public partial class AppShell : Shell
 		Routing.RegisterRoute("SetupPage", typeof(SetupPage));
 
 		// Main user flow
-		Routing.RegisterRoute("dashboard", typeof(DashboardPage));
 		Routing.RegisterRoute("subjects", typeof(SubjectSelectionPage));
 		Routing.RegisterRoute("sets", typeof(SetSelectionPage));
 		Routing.RegisterRoute("quiz", typeof(QuizPage));

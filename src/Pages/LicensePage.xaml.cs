@@ -45,7 +45,7 @@ public partial class LicensePage : ContentPage
         if (isValid)
         {
             // Accept and navigate forward
-            await Shell.Current.GoToAsync("dashboard");
+            await Shell.Current.GoToAsync("//dashboard");
         }
         else
         {
@@ -75,7 +75,7 @@ public partial class LicensePage : ContentPage
         // Any non-empty saved name counts as a finished profile.
         if(name != "")
         {
-            await Shell.Current.GoToAsync("dashboard");
+            await Shell.Current.GoToAsync("//dashboard");
         }
         else
         {

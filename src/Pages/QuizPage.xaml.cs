@@ -414,8 +414,8 @@ namespace ClientCBTMobile.Pages
 
         }
         /// <summary>
-        /// The confirmation runs asynchronously on the main thread, while the method returns the
-        /// base result at once instead of waiting for the user's answer.
+        /// The confirmation runs asynchronously on the main thread, and the press is reported as
+        /// handled, so the page stays until the user confirms leaving.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
@@ -425,7 +425,7 @@ namespace ClientCBTMobile.Pages
                 if (confirmed)     await Shell.Current.GoToAsync("//dashboard");
             });
 
-            return base.OnBackButtonPressed();
+            return true;
         }
 
 

@@ -14,7 +14,7 @@ public partial class SetupPage : ContentPage
         InitializeComponent();
         // Each .Result blocks the constructor until the stored name has been read.
         this.NameEntry.Text = UserService.GetFullNameAsync().Result;
-        if (UserService.GetFullNameAsync().Result != null) 
+        if (UserService.GetFullNameAsync().Result != "") 
             this.WelcomeLabel.Text = "Welcome! " + UserService.GetFullNameAsync().Result;
         Shell.SetBackButtonBehavior(this, new BackButtonBehavior { IsVisible = false });
     }
@@ -31,6 +31,6 @@ public partial class SetupPage : ContentPage
 
         await UserService.SaveFullNameAsync(fullName);
         
-        await Shell.Current.GoToAsync("dashboard");
+        await Shell.Current.GoToAsync("//dashboard");
     }
 }
