@@ -25,9 +25,8 @@ public static class Program
         host.Start();
         host.PrintScreen();
         string? line;
-        while ((line = Console.ReadLine()) != null)
+        while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
             host.Execute(line);
-        host.Execute("quit");
     }
 }
 
@@ -110,6 +109,9 @@ public sealed class AppHost
         return _pendingAlert.Task;
     }
 
+    /// <summary>
+    /// What Application.Quit() does on the platform: the app ends.
+    /// </summary>
     private static void Quit()
     {
         Console.WriteLine("QUIT");
@@ -132,8 +134,6 @@ public sealed class AppHost
             _pendingAlert = null;
             Loop.Invoke(() => alert.SetResult(line.Equals("yes", StringComparison.OrdinalIgnoreCase)));
         }
-        else if (command == "quit")
-            Quit();
         else if (command == "wait" && double.TryParse(rest, out double seconds))
             Thread.Sleep(TimeSpan.FromSeconds(seconds));
         else if (command is not ("show" or ""))
@@ -236,7 +236,10 @@ public sealed class AppHost
         return views;
     }
 
-    public void PrintScreen() => Console.Write(Loop.Invoke(RenderScreen));
+    /// <summary>
+    /// Prints the screen and a blank line, which ends the output of one command.
+    /// </summary>
+    public void PrintScreen() => Console.WriteLine(Loop.Invoke(RenderScreen));
 
     private string RenderScreen()
     {
