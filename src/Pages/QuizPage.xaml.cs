@@ -109,8 +109,9 @@ namespace ClientCBTMobile.Pages
                 
             }
 
-            // mark the quiz as running so leaving it asks for confirmation
-            NavigationGuard.IsQuizRunning = true;
+            // mark the quiz as running so leaving it asks for confirmation; none runs when no
+            // questions were found and the page was closed
+            NavigationGuard.IsQuizRunning = Questions.Count > 0;
         }
 
         protected override void OnDisappearing()

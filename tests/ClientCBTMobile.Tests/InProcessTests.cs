@@ -63,10 +63,10 @@ public class InProcessTests(RunningApp app) : IClassFixture<RunningApp>
     }).ToList();
 
     [Fact]
-    public void PublicServicesReadTheSeedAndTheSplashPageOpensByRoute()
+    public async Task PublicServicesReadTheSeedAndTheSplashPageOpensByRoute()
     {
-        var subjects = app.Host.Loop.Invoke(SubjectService.GetAllSubjectsAsync).Result;
-        var sets = app.Host.Loop.Invoke(SetService.GetAllSetsAsync).Result;
+        var subjects = await app.Host.Loop.Invoke(SubjectService.GetAllSubjectsAsync);
+        var sets = await app.Host.Loop.Invoke(SetService.GetAllSetsAsync);
 
         Assert.Equal(["Chemistry", "English Language", "Mathematics", "Physics"], subjects.Select(s => s.Subject));
         Assert.Equal([4, 2, 1, 3], subjects.Select(s => s.SubjectId));

@@ -30,10 +30,11 @@ public class QuizTests
     [Fact]
     public void QuizWithoutQuestionsAlertsAndReturnsToTheSets()
     {
-        var steps = UserSession.Steps(new UserSession().Run("menu Exams", "tap UTME", "tap English Language", "tap Set 2"));
+        var steps = UserSession.Steps(new UserSession().Run("menu Exams", "tap UTME", "tap English Language", "tap Set 2", "menu Exit"));
 
         Assert.StartsWith("ALERT No Questions: No questions found for the selected exam/set/subject. [OK]\n"
             + "== English Language Exams (DEMO) ==", steps[4]);
+        Assert.Equal("QUIT\n", steps[5]);
     }
 
     [Fact]
