@@ -9,6 +9,7 @@
  * next line as its answer ("yes" accepts).
  */
 using System.Collections;
+using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Microsoft.Extensions.DependencyInjection;
@@ -134,7 +135,7 @@ public sealed class AppHost
             _pendingAlert = null;
             Loop.Invoke(() => alert.SetResult(line.Equals("yes", StringComparison.OrdinalIgnoreCase)));
         }
-        else if (command == "wait" && double.TryParse(rest, out double seconds))
+        else if (command == "wait" && double.TryParse(rest, CultureInfo.InvariantCulture, out double seconds))
             Thread.Sleep(TimeSpan.FromSeconds(seconds));
         else if (command is not ("show" or ""))
             Loop.Invoke(() => Run(command, rest));
