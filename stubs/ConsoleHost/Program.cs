@@ -85,8 +85,10 @@ public sealed class AppHost
             };
             ShowCurrentContent();
         });
-        Loop.Settle();
+        Settle();
     }
+
+    public void Settle() => Loop.Settle(() => _pendingAlert != null);
 
     /// <summary>
     /// Shell makes no page for its current item without a platform, so the host asks for it.
@@ -139,7 +141,7 @@ public sealed class AppHost
             Thread.Sleep(TimeSpan.FromSeconds(seconds));
         else if (command is not ("show" or ""))
             Loop.Invoke(() => Run(command, rest));
-        Loop.Settle();
+        Settle();
         PrintScreen();
     }
 

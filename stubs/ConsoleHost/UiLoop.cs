@@ -1,7 +1,7 @@
 /*
  * Part of the console stand-in for the WinUI host: the single UI thread. It runs queued work in
  * order, is the thread's SynchronizationContext (so awaits come back to it) and is MAUI's
- * dispatcher. Settle waits until the app has been idle for a moment.
+ * dispatcher. Settle waits until the app is idle and its event handlers are done.
  */
 using System.Collections.Concurrent;
 using Microsoft.Maui.Dispatching;
@@ -13,6 +13,7 @@ public sealed class UiLoop : SynchronizationContext, IDispatcher, IDispatcherPro
     private readonly BlockingCollection<Action> _queue = new();
     private readonly Thread _thread;
     private int _pending;
+    private int _handlersRunning;
     private long _lastWork = Environment.TickCount64;
 
     public UiLoop()
@@ -64,6 +65,13 @@ public sealed class UiLoop : SynchronizationContext, IDispatcher, IDispatcherPro
     public override void Send(SendOrPostCallback d, object? state) => Invoke(() => d(state));
 
     /// <summary>
+    /// Async void methods, such as the pages' event handlers, report their start and end here.
+    /// </summary>
+    public override void OperationStarted() => Interlocked.Increment(ref _handlersRunning);
+
+    public override void OperationCompleted() => Interlocked.Decrement(ref _handlersRunning);
+
+    /// <summary>
     /// Runs the work on the UI thread and waits for it; an exception is rethrown to the caller.
     /// </summary>
     public T Invoke<T>(Func<T> work)
@@ -82,11 +90,14 @@ public sealed class UiLoop : SynchronizationContext, IDispatcher, IDispatcherPro
     public void Invoke(Action work) => Invoke(() => { work(); return 0; });
 
     /// <summary>
-    /// Returns once no work has run or waited for 400 ms.
+    /// Returns once no work has run or waited for 400 ms and every event handler has finished or
+    /// waits for the user; after 30 s it returns all the same.
     /// </summary>
-    public void Settle()
+    public void Settle(Func<bool> waitingForUser)
     {
-        while (Volatile.Read(ref _pending) > 0 || Environment.TickCount64 - _lastWork < 400)
+        long giveUp = Environment.TickCount64 + 30_000;
+        while ((Volatile.Read(ref _pending) > 0 || Environment.TickCount64 - _lastWork < 400
+                || (Volatile.Read(ref _handlersRunning) > 0 && !waitingForUser())) && Environment.TickCount64 < giveUp)
             Thread.Sleep(25);
     }
 

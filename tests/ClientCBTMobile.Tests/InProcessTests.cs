@@ -35,7 +35,7 @@ public sealed class RunningApp
     {
         _output.GetStringBuilder().Clear();
         Host.Loop.Invoke(call).GetAwaiter().GetResult();
-        Host.Loop.Settle();
+        Host.Settle();
         return _output.ToString();
     }
 
