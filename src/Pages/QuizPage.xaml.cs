@@ -26,8 +26,8 @@ namespace ClientCBTMobile.Pages
     public partial class QuizPage : ContentPage
     {
         /// <summary>
-        /// Raises Elapsed on a background thread; once time runs out it is disposed and set to
-        /// null, so every later use goes through null-conditional access.
+        /// Raises Elapsed on a background thread; once time runs out or the quiz is submitted it is
+        /// disposed and set to null, so every later use goes through null-conditional access.
         /// </summary>
         private System.Timers.Timer? _timer; // keep reference
 
@@ -221,9 +221,12 @@ namespace ClientCBTMobile.Pages
         {
             bool confirm = await DisplayAlert("Confirmation", "Are you sure you want to submit this test?", "Yes", "No");
 
-            if (confirm)
+            // No timer left means the quiz was already submitted, by an earlier tap or at zero.
+            if (confirm && _timer != null)
             {
-                SubmitQuiz();
+                _timer.Dispose();
+                _timer = null;
+                await SubmitQuiz();
             }
         }
 

@@ -85,6 +85,6 @@ public partial class ResultsPage : ContentPage
       {
           await Shell.Current.GoToAsync("//dashboard", true);
       });
-        return base.OnBackButtonPressed();
+        return true;
     }
 }

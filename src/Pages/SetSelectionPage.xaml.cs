@@ -42,8 +42,15 @@ public partial class SetSelectionPage : ContentPage
 
     private async Task LoadSetsAsync()
     {
-        var sets = await QuizService.GetSetsAsync();
-        SetCollection.ItemsSource = sets;
+        try
+        {
+            var sets = await QuizService.GetSetsAsync();
+            SetCollection.ItemsSource = sets;
+        }
+        catch (Exception ex)
+        {
+            await DisplayAlert("Error", "Failed to load sets: " + ex.Message, "OK");
+        }
     }
 
     private async void SetClicked(object sender, EventArgs e)
@@ -74,10 +81,10 @@ public partial class SetSelectionPage : ContentPage
 
     protected override bool OnBackButtonPressed()
     {
-        // Navigation is queued on the main thread, and the default back handling still runs and
-        // its result is returned.
+        // Navigation is queued on the main thread, and the press is reported as handled, so the
+        // default back handling does not pop the page as well.
         MainThread.InvokeOnMainThreadAsync(async () =>
             await Shell.Current.GoToAsync("//dashboard", animate: true));
-        return base.OnBackButtonPressed();
+        return true;
     }
 }

@@ -45,8 +45,15 @@ public partial class SubjectSelectionPage : ContentPage
 
     async Task LoadSubjectsAsync()
     {
-        var subjects= await QuizService.GetSubjectsAsync();
-        SubjectCollection.ItemsSource = subjects;
+        try
+        {
+            var subjects= await QuizService.GetSubjectsAsync();
+            SubjectCollection.ItemsSource = subjects;
+        }
+        catch (Exception ex)
+        {
+            await DisplayAlert("Error", "Failed to load subjects: " + ex.Message, "OK");
+        }
     }
 
     async void SubjectClicked(object sender, EventArgs e)
@@ -82,6 +89,6 @@ public partial class SubjectSelectionPage : ContentPage
             await Shell.Current.GoToAsync("//dashboard", true);
         });
 
-        return base.OnBackButtonPressed();
+        return true;
     }
 }

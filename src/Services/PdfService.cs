@@ -60,10 +60,11 @@ namespace ClientCBTMobile.Services
                 string timeFormatted = $"{(int)timeSpan.TotalMinutes}m {timeSpan.Seconds}s";
 
                 // Buat nama file dengan format: ExamName_Subject_SetName_Result.pdf
-                string safeFileName = $"{examName}_{subjectName}_{setName}_Result.pdf";
+                string safeFileName = string.Join("_", $"{examName}_{subjectName}_{setName}_Result.pdf".Split(Path.GetInvalidFileNameChars()));
                 // The file name is the three names joined by underscores, so exam "A", subject "B"
                 // and set "C" give "A_B_C_Result.pdf" inside the Downloads folder from
-                // GetDownloadsPath.
+                // GetDownloadsPath; a character no file name may hold, such as a path separator,
+                // becomes an underscore too, so the file stays in that folder.
                 string fullPath = GetDownloadsPath(safeFileName);
 
                 // Pastikan folder Downloads ada

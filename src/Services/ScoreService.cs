@@ -29,17 +29,19 @@ public static class ScoreService
         cmd.Parameters.AddWithValue("@subid", subjectId);
         cmd.Parameters.AddWithValue("@score", score);
         cmd.Parameters.AddWithValue("@time", timeSpentSeconds);
-        // Any failure of the insert is caught and shown as a prompt to enter a full name in
-        // Profile. Nothing is rethrown, so callers continue either way.
+        // A failure of the insert is caught and shown: a missing profile row breaks the foreign
+        // key and is shown as a prompt to enter a full name in Profile, any other failure as an
+        // error. Nothing is rethrown, so callers continue either way.
         try
         {
             await cmd.ExecuteNonQueryAsync();
         }
-        catch
+        catch (Exception ex)
         {
+            bool unregistered = ex is SqliteException { SqliteExtendedErrorCode: 787 }; // SQLITE_CONSTRAINT_FOREIGNKEY
             await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert(
-                "Unregistered",
-                "Go to 'Profile' menu and enter your full name.",
+                unregistered ? "Unregistered" : "Error",
+                unregistered ? "Go to 'Profile' menu and enter your full name." : "Failed to save score: " + ex.Message,
                 "OK");
         }
     }

@@ -112,5 +112,26 @@ public class InProcessTests(RunningApp app) : IClassFixture<RunningApp>
 
         Assert.Contains("ALERT Unregistered: Go to 'Profile' menu and enter your full name. [OK]\n== Exam Results ==", output);
         Assert.Contains("Total: 5 | Correct: 0 | Wrong: 5 | Score: 0% | Time: 5m 0s", output);
+
+        // Time runs out while the user is asked to submit: the quiz is submitted once, not again on "yes".
+        app.Type("go //dashboard", "tap UTME", "tap Mathematics", "tap Set 1", "tap Submit");
+        quiz = app.Host.Loop.Invoke(() => (QuizPage)Shell.Current.CurrentPage);
+        app.Host.Loop.Invoke(() => timeLeft.SetValue(quiz, 1));
+        Thread.Sleep(1500);
+        Assert.StartsWith("== Exam Results ==", app.Type("yes"));
+    }
+
+    [Fact]
+    public void BackOnTheSetsAndResultsPagesGoesStraightToTheDashboard()
+    {
+        var landed = new List<string>();
+        app.Host.Loop.Invoke(() => Shell.Current.Navigated += (_, e) => landed.Add(e.Current.Location.ToString()));
+        foreach (string[] way in new[] { ["tap Mathematics"], new[] { "tap Mathematics", "tap Set 1", "tap Submit", "yes" } })
+        {
+            app.Type(["go //dashboard", "tap UTME", .. way]);
+            landed.Clear();
+            app.Type("back");
+            Assert.Equal(["//dashboard"], landed);
+        }
     }
 }
