@@ -45,7 +45,7 @@ namespace ClientCBTMobile.Pages
         /// <summary>
         /// Remaining seconds at or below which the timer label turns red.
         /// </summary>
-        private int WarningThresholdSeconds;
+        private int _warningThresholdSeconds;
         /// <summary>
         /// Filled from the matching query parameters named in the attributes above, then used to
         /// load the questions and to save the score.
@@ -98,14 +98,14 @@ namespace ClientCBTMobile.Pages
                 // limit free version
                 _timeLeftSeconds = 300;
                 _timeTotalSeconds = 300;
-                WarningThresholdSeconds = 60;
+                _warningThresholdSeconds = 60;
                 
             }
             else
             {
                 _timeLeftSeconds = 3000;
                 _timeTotalSeconds = 3000;
-                WarningThresholdSeconds = 300;
+                _warningThresholdSeconds = 300;
                 
             }
 
@@ -134,7 +134,7 @@ namespace ClientCBTMobile.Pages
                 // For example, 299 seconds left shows as "04:59".
                 lblTimer.Text = ts.ToString(@"mm\:ss");
 
-                if (_timeLeftSeconds <= WarningThresholdSeconds)
+                if (_timeLeftSeconds <= _warningThresholdSeconds)
                 {
                     
                     lblTimer.TextColor = Colors.Red;
