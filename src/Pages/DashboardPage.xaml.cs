@@ -52,14 +52,11 @@ public partial class DashboardPage : ContentPage
         // ignored.
         if (sender is Button btn && btn.BindingContext is Exam exam)
         {
-            var examId = exam.ExamId;
-            var examName = exam.ExamName;
-
             await Shell.Current.GoToAsync("subjects",
                 new Dictionary<string, object>
                 {
-                    ["ExamId"] = examId,
-                    ["ExamName"] = examName
+                    ["ExamId"] = exam.ExamId,
+                    ["ExamName"] = exam.ExamName
                 });
         }
     }

@@ -209,8 +209,7 @@ namespace ClientCBTMobile.Services
         {
             // Adds exactly two cells, label then value. The value gets valueColor only when one is
             // passed and otherwise keeps the default font colour.
-            var labelCell = new Cell().Add(new Paragraph(label).SetFont(labelFont));
-            table.AddCell(labelCell);
+            table.AddCell(new Cell().Add(new Paragraph(label).SetFont(labelFont)));
 
             var valueParagraph = new Paragraph(value).SetFont(valueFont);
             if (valueColor != null)
@@ -218,8 +217,7 @@ namespace ClientCBTMobile.Services
                 valueParagraph.SetFontColor(valueColor);
             }
 
-            var valueCell = new Cell().Add(valueParagraph);
-            table.AddCell(valueCell);
+            table.AddCell(new Cell().Add(valueParagraph));
         }
 
         // Notifikasi sukses
